@@ -26,7 +26,7 @@ namespace UnityEngine
         // Like the engine, calls the new component's Awake.
         public T AddComponent<T>() where T : MonoBehaviour, new()
         {
-            var component = new T { name = name };
+            var component = new T();
             _components.Add(component);
             typeof(T).GetMethod("Awake", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 ?.Invoke(component, null);
