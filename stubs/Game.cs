@@ -30,7 +30,6 @@ public class Player : MonoBehaviour
 
     public class Food
     {
-        public ItemDrop.ItemData m_item;
         public float m_time;
     }
 
@@ -38,7 +37,7 @@ public class Player : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool EatFood(ItemDrop.ItemData item)
     {
-        m_foods.Add(new Food { m_item = item, m_time = item.m_shared.m_foodBurnTime });
+        m_foods.Add(new Food { m_time = item.m_shared.m_foodBurnTime });
         return true;
     }
 }
