@@ -76,7 +76,7 @@ public class FoodBuffConfigPlugin : BaseUnityPlugin
         DurationMultiplier = Config.Bind(section, "Duration Multiplier", 4f,
             new ConfigDescription("Multiplier for duration of food effects when eaten.", null, adminAttr));
 
-        // These "Max" entries hold rounding units, not caps; a zero unit would give NaN.
+        // These "Max" entries hold rounding units, not caps; a zero unit turns that rounding off.
         MaxFoodHealth = Config.Bind(section, "Health Rounding", 5f,
             new ConfigDescription("Rounding unit for health bonus from food.", null, adminAttr));
 
@@ -127,15 +127,15 @@ public class FoodBuffConfigPlugin : BaseUnityPlugin
             // health × 1.2 = 42, which becomes 45 with a unit of 5.
             float roundedHealth = Mathf.Ceil(sharedData.m_food);
             float unitHealth = MaxFoodHealth.Value;
-            sharedData.m_food = Mathf.Ceil(roundedHealth / unitHealth) * unitHealth;
+            sharedData.m_food = unitHealth != 0 ? Mathf.Ceil(roundedHealth / unitHealth) * unitHealth : roundedHealth;
 
             float roundedStamina = Mathf.Ceil(sharedData.m_foodStamina);
             float unitStamina = MaxFoodStamina.Value;
-            sharedData.m_foodStamina = Mathf.Ceil(roundedStamina / unitStamina) * unitStamina;
+            sharedData.m_foodStamina = unitStamina != 0 ? Mathf.Ceil(roundedStamina / unitStamina) * unitStamina : roundedStamina;
 
             float roundedEitr = Mathf.Ceil(sharedData.m_foodEitr);
             float unitEitr = MaxFoodEitr.Value;
-            sharedData.m_foodEitr = Mathf.Ceil(roundedEitr / unitEitr) * unitEitr;
+            sharedData.m_foodEitr = unitEitr != 0 ? Mathf.Ceil(roundedEitr / unitEitr) * unitEitr : roundedEitr;
 
             Log.LogInfo($"[FoodBuffConfig] Scaled stats for '{name}': health×{HealthBonusMultiplier.Value:F2}, regen×{HealthBonusMultiplier.Value:F2}, stam×{StaminaBonusMultiplier.Value:F2}, eitr×{EitrBonusMultiplier.Value:F2}");
         }
@@ -172,7 +172,7 @@ public class FoodBuffConfigPlugin : BaseUnityPlugin
             // s step; 2950 s gives 11800, rounded up to 11820.
             float unscaled = original * Instance.DurationMultiplier.Value;
             float step = Instance.MaxFoodBurnTime.Value;
-            float scaled = Mathf.Ceil(unscaled / step) * step;
+            float scaled = step != 0 ? Mathf.Ceil(unscaled / step) * step : unscaled;
             item.m_shared.m_foodBurnTime = scaled;
 
             FoodBuffConfigPlugin.Log.LogInfo(
