@@ -20,10 +20,10 @@ public class FoodBuffConfigPlugin : BaseUnityPlugin
     private ConfigEntry<float> StaminaBonusMultiplier;
     private ConfigEntry<float> EitrBonusMultiplier;
     private ConfigEntry<float> DurationMultiplier;
-    private ConfigEntry<float> MaxFoodHealth;
-    private ConfigEntry<float> MaxFoodStamina;
-    private ConfigEntry<float> MaxFoodEitr;
-    private ConfigEntry<float> MaxFoodBurnTime;
+    private ConfigEntry<float> HealthRounding;
+    private ConfigEntry<float> StaminaRounding;
+    private ConfigEntry<float> EitrRounding;
+    private ConfigEntry<float> TimeRounding;
 
     private static FoodBuffConfigPlugin _instance;
     public static FoodBuffConfigPlugin Instance => _instance;
@@ -76,17 +76,17 @@ public class FoodBuffConfigPlugin : BaseUnityPlugin
         DurationMultiplier = Config.Bind(section, "Duration Multiplier", 4f,
             new ConfigDescription("Multiplier for duration of food effects when eaten.", null, adminAttr));
 
-        // These "Max" entries hold rounding units, not caps; a zero unit turns that rounding off.
-        MaxFoodHealth = Config.Bind(section, "Health Rounding", 5f,
+        // These entries hold rounding units; a zero unit turns that rounding off.
+        HealthRounding = Config.Bind(section, "Health Rounding", 5f,
             new ConfigDescription("Rounding unit for health bonus from food.", null, adminAttr));
 
-        MaxFoodStamina = Config.Bind(section, "Stamina Rounding", 1f,
+        StaminaRounding = Config.Bind(section, "Stamina Rounding", 1f,
             new ConfigDescription("Rounding unit for stamina bonus from food.", null, adminAttr));
 
-        MaxFoodEitr = Config.Bind(section, "Eitr Rounding", 1f,
+        EitrRounding = Config.Bind(section, "Eitr Rounding", 1f,
             new ConfigDescription("Rounding unit for Eitr bonus from food.", null, adminAttr));
         
-        MaxFoodBurnTime = Config.Bind(section, "Time Rounding", 60f,
+        TimeRounding = Config.Bind(section, "Time Rounding", 60f,
             new ConfigDescription("Rounding unit in seconds for duration of food effect.", null, adminAttr));
     }
 
@@ -126,15 +126,15 @@ public class FoodBuffConfigPlugin : BaseUnityPlugin
             // Each stat is first rounded up to a whole number, then up to its unit. Example: 35
             // health × 1.2 = 42, which becomes 45 with a unit of 5.
             float roundedHealth = Mathf.Ceil(sharedData.m_food);
-            float unitHealth = MaxFoodHealth.Value;
+            float unitHealth = HealthRounding.Value;
             sharedData.m_food = unitHealth != 0 ? Mathf.Ceil(roundedHealth / unitHealth) * unitHealth : roundedHealth;
 
             float roundedStamina = Mathf.Ceil(sharedData.m_foodStamina);
-            float unitStamina = MaxFoodStamina.Value;
+            float unitStamina = StaminaRounding.Value;
             sharedData.m_foodStamina = unitStamina != 0 ? Mathf.Ceil(roundedStamina / unitStamina) * unitStamina : roundedStamina;
 
             float roundedEitr = Mathf.Ceil(sharedData.m_foodEitr);
-            float unitEitr = MaxFoodEitr.Value;
+            float unitEitr = EitrRounding.Value;
             sharedData.m_foodEitr = unitEitr != 0 ? Mathf.Ceil(roundedEitr / unitEitr) * unitEitr : roundedEitr;
 
             Log.LogInfo($"[FoodBuffConfig] Scaled stats for '{name}': health×{HealthBonusMultiplier.Value:F2}, regen×{HealthBonusMultiplier.Value:F2}, stam×{StaminaBonusMultiplier.Value:F2}, eitr×{EitrBonusMultiplier.Value:F2}");
@@ -171,7 +171,7 @@ public class FoodBuffConfigPlugin : BaseUnityPlugin
             // Example: a 3000 s base with multiplier 4 gives 12000 s, already a multiple of the 60
             // s step; 2950 s gives 11800, rounded up to 11820.
             float unscaled = original * Instance.DurationMultiplier.Value;
-            float step = Instance.MaxFoodBurnTime.Value;
+            float step = Instance.TimeRounding.Value;
             float scaled = step != 0 ? Mathf.Ceil(unscaled / step) * step : unscaled;
             item.m_shared.m_foodBurnTime = scaled;
 
